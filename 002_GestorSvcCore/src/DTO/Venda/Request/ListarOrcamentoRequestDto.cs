@@ -1,0 +1,10 @@
+namespace GestorSvcCore.DTO.Venda.Request
+{
+    /// <summary>
+    /// Free-text filter for listing orders.
+    /// </summary>
+    public class ListarOrcamentoRequestDto
+    {
+        public string Filtro { get; set; }
+    }
+}
