@@ -11,6 +11,11 @@ namespace GestorSvcCore.Controllers
     /// </summary>
     public class APIController : ControllerBase
     {
+        internal MySqlConnection GetConnection(Microsoft.Extensions.Configuration.IConfiguration configuration)
+        {
+            return configuration.GetConnection();
+        }
+
         internal string GetNomeUsuario()
         {
             // Uses the standard name-identifier claim; returns null when it is absent, e.g. for an

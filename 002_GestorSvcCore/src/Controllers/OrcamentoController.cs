@@ -309,15 +309,16 @@ namespace GestorSvcCore.Controllers
                         // type uses the plain number.
                         string numeroMesa = nMesa.ToString();
 
+                        // An empty type defaults to Mesa before the number is built, so table 5
+                        // is searched as "005".
+                        if (string.IsNullOrEmpty(dadosFechamento.TipoPedido))
+                        {
+                            dadosFechamento.TipoPedido = "Mesa";
+                        }
+
                         if (dadosFechamento?.TipoPedido == "Mesa")
                         {
                             numeroMesa = nMesa.ToString().PadLeft(3, '0');
-                        }
-                        else if (string.IsNullOrEmpty(dadosFechamento.TipoPedido))
-                        {
-                            // An empty type defaults to Mesa, but numeroMesa has already been
-                            // built without padding. So table 5 is searched as "5" and not "005".
-                            dadosFechamento.TipoPedido = "Mesa";
                         }
 
                         // The Gestor controllers read the connection and the user from static

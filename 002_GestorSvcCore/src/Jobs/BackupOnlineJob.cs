@@ -1,4 +1,5 @@
 using Gestor;
+using Gestor.Classes;
 using Gestor.Controllers.Core;
 using Gestor.Enums;
 using Gestor.Models.Core;
@@ -6,7 +7,7 @@ using Gestor.Models.Sistema;
 using Hangfire;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
-using Servico;
+using static GestorSvcCore.Servico;
 using System;
 using System.IO;
 using System.Net.Http;

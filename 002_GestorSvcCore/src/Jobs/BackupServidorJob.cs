@@ -1,11 +1,12 @@
 using Gestor;
+using Gestor.Classes;
 using Gestor.Controllers.Core;
 using Gestor.Enums;
 using Gestor.Models.Core;
 using Gestor.Models.Sistema;
 using Hangfire;
 using MySql.Data.MySqlClient;
-using Servico;
+using static GestorSvcCore.Servico;
 using System;
 using System.IO;
 

@@ -1,0 +1,9 @@
+namespace GestorSvcCore.Configurations
+{
+    /// <summary>
+    /// Constantes da API.
+    /// </summary>
+    public static class Constants
+    {
+    }
+}

@@ -1,0 +1,47 @@
+using Dapper;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace GestorSvcCore.Tests
+{
+    [Collection("Servico")]
+    public class ServicoTests
+    {
+        private readonly ServicoFixture _servico;
+
+        public ServicoTests(ServicoFixture servico)
+        {
+            _servico = servico;
+        }
+
+        [Fact]
+        public void Inicio_CriaDeskserverComConexaoPadrao_EscreveLog_EAtendeSwagger()
+        {
+            using (var conn = Ambiente.Conectar("deskserver"))
+            {
+                var conexoes = conn.Query<(string Descricao, string NomeDB)>("SELECT descricao, nomedb FROM conexao").ToList();
+                Assert.Equal(new[] { ("SERVIDOR LOCAL", "gestor") }, conexoes);
+            }
+
+            Assert.Contains("Serviço inicializado!", Ler(_servico.ArquivoLog));
+            Assert.True(_servico.Get("swagger/index.html").IsSuccessStatusCode);
+        }
+
+        [Fact]
+        public void Sigterm_ParaOServico_EONovoInicioCarregaAsConexoes()
+        {
+            _servico.Parar();
+            Assert.Contains("Serviço parado!", Ler(_servico.ArquivoLog));
+
+            _servico.Iniciar();
+            Assert.Contains("1 conexões inicializadas", Ler(_servico.ArquivoLog));
+        }
+
+        private static string Ler(string arquivo)
+        {
+            using (var leitor = new StreamReader(new FileStream(arquivo, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return leitor.ReadToEnd();
+        }
+    }
+}
