@@ -22,7 +22,7 @@ namespace GestorSvcCore
 {
     public class Servico : ServiceBase
     {
-        public const string API_URL = "https://api.exemplo.example";
+        public static string API_URL = "https://api.exemplo.example";
         public static ILogger Log;
         public static List<ConexaoDTO> Conexoes = new List<ConexaoDTO>();
         public static DadosConexao ConexaoDeskServer = null;
@@ -52,6 +52,9 @@ namespace GestorSvcCore
             }
             else
                 apiConfig = new AppSettingsJson();
+
+            if (!string.IsNullOrEmpty(apiConfig.API_URL))
+                API_URL = apiConfig.API_URL;
 
             Log = new LoggerConfiguration()
             .WriteTo.File(logPath)

@@ -20,6 +20,10 @@ namespace Gestor.Classes
         public string Secret { get; set; }
         public string APIBaseURL { get; set; }
         public string APIDefaultPort { get; set; }
+        /// <summary>
+        /// Endereço da API de backup online (vazio para o padrão do serviço).
+        /// </summary>
+        public string API_URL { get; set; }
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ namespace GestorSvcCore.Jobs
                         multipartContent.Add(new StringContent("BACKUPGESTOR2019"), "productCode");
                         multipartContent.Add(fileContent, "file", Path.GetFileName(backupZipPath));
 
-                        var response = await client.PostAsync("https://api.vendor.example/api/app/backup", multipartContent);
+                        var response = await client.PostAsync(Servico.API_URL + API_BACKUP_PATH, multipartContent);
                         // A failed upload throws before the Backup row is saved, so the day stays
                         // unrecorded and a later run can try again.
                         if (!response.IsSuccessStatusCode)
