@@ -16,6 +16,9 @@ namespace GestorSvcCore
             // Ajusta o diretório de trabalho atual(WorkDir)
             Directory.SetCurrentDirectory(serviceDir);
 
+            // O DotNetZip da pasta pode ser a cópia .NET Framework (do daemon), que usa a codificação IBM437
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
             var dllDirectory = string.Empty;
             dllDirectory = System.Windows.Forms.Application.StartupPath;
 

@@ -1,6 +1,6 @@
 // STAND-IN: ServiceBase do Windows para o serviço em .NET 10. Run executa OnStart e fica em execução até
 // SIGTERM/SIGINT ou Stop(), então chama OnStop; um erro em OnStart encerra o processo, como o SCM faria.
-#if NET
+// Informa 'em execução' ao ServiceController de stubs/ServiceProcess no arquivo de GESTOR_SCM_STATUS.
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -35,7 +35,7 @@ namespace System.ServiceProcess
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, parar))
             using (PosixSignalRegistration.Create(PosixSignal.SIGINT, parar))
             {
-                var arquivoStatus = Environment.GetEnvironmentVariable(ServiceController.VARIAVEL_STATUS);
+                var arquivoStatus = Environment.GetEnvironmentVariable("GESTOR_SCM_STATUS");
 
                 if (!servico._parar.IsSet)
                 {
@@ -62,4 +62,3 @@ namespace System.ServiceProcess
         }
     }
 }
-#endif
