@@ -1,6 +1,6 @@
 // STAND-IN: gerenciador de serviços do Windows (não existe aqui; o ServiceController do Mono lança
 // NotImplementedException). O registro de cada serviço fica em GESTOR_SCM_DIR (ou <temp>/gestor-scm):
-// '<nome>.binpath' (gravado pelo stubs/bin/sc.exe), '<nome>.pid' e '<nome>.status' (gravado pelo ServiceBase).
+// '<nome>.binpath' (gravado pelo stubs/sc/sc.exe), '<nome>.pid' e '<nome>.status' (gravado pelo ServiceBase).
 using System.Diagnostics;
 using System.IO;
 using System.Threading;

@@ -27,7 +27,7 @@ namespace GestorSvcDaemon.Tests
         private static string Executar(string roteiro, string pastaScm = null)
         {
             var inicio = new ProcessStartInfo("mono", "GestorSvcDaemon.Tests.exe " + roteiro) { WorkingDirectory = Pasta, UseShellExecute = false, RedirectStandardOutput = true };
-            inicio.EnvironmentVariables["PATH"] = Path.GetFullPath(Path.Combine(Pasta, "..", "stubs", "bin")) + ":" + inicio.EnvironmentVariables["PATH"];
+            inicio.EnvironmentVariables["PATH"] = Path.GetFullPath(Path.Combine(Pasta, "..", "stubs", "sc")) + ":" + inicio.EnvironmentVariables["PATH"];
             inicio.EnvironmentVariables["GESTOR_SCM_DIR"] = pastaScm ?? Path.Combine(Pasta, "scm");
 
             // A saída termina no fim do roteiro (o serviço iniciado pelo daemon herda a saída e não a fecha).
@@ -145,7 +145,8 @@ namespace GestorSvcDaemon.Tests
             }
             finally
             {
-                Process.Start("kill", "-TERM " + File.ReadAllText(Path.Combine(scm, "GestorSvcCore.pid"))).WaitForExit();
+                if (File.Exists(Path.Combine(scm, "GestorSvcCore.pid")))
+                    Process.Start("kill", "-TERM " + File.ReadAllText(Path.Combine(scm, "GestorSvcCore.pid"))).WaitForExit();
             }
         }
     }
