@@ -53,7 +53,7 @@ namespace GestorSvcCore
             else
                 apiConfig = new AppSettingsJson();
 
-            if (!string.IsNullOrEmpty(apiConfig.API_URL))
+            if (!string.IsNullOrEmpty(apiConfig?.API_URL))
                 API_URL = apiConfig.API_URL;
 
             Log = new LoggerConfiguration()

@@ -49,7 +49,7 @@ namespace System.ServiceProcess
         {
             get
             {
-                var binPath = BinPath;
+                _ = BinPath;
 
                 if (!ProcessoAtivo())
                     return ServiceControllerStatus.Stopped;

@@ -29,13 +29,17 @@ namespace GestorSvcCore.Tests
         }
 
         [Fact]
-        public void Sigterm_ParaOServico_EONovoInicioCarregaAsConexoes()
+        public void Sigterm_ParaOServico_EONovoInicioUsaOIniECarregaAsConexoes()
         {
             _servico.Parar();
             Assert.Contains("Serviço parado!", Ler(_servico.ArquivoLog));
 
+            File.WriteAllText(Path.Combine(Ambiente.Pasta, "GestorSvcCore.ini"), "[ConfigDaemonINI]\nPorta=3306\n");
             _servico.Iniciar();
-            Assert.Contains("1 conexões inicializadas", Ler(_servico.ArquivoLog));
+
+            var log = Ler(_servico.ArquivoLog);
+            Assert.Contains("1 conexões inicializadas", log);
+            Assert.Single(log.Split('\n'), l => l.Contains("assumindo a porta padrão"));
         }
 
         private static string Ler(string arquivo)
