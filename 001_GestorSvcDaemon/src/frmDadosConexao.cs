@@ -29,20 +29,12 @@ namespace GestorSvcDaemon
 
         private void btnSalvar_Click(object sender, EventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(this.txtDescricao.Text) || string.IsNullOrWhiteSpace(this.txtNomeDB.Text))
-            {
-                XtraMessageBox.Show("Informe a descrição e o banco de dados.", "Gestor",
-                    MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                return;
-            }
-
             var conexao = this.Conexao ?? new ConexaoDTO();
             conexao.Descricao = this.txtDescricao.Text.Trim();
             conexao.NomeDB = this.txtNomeDB.Text.Trim();
 
             new CRUDController().Salvar(conexao);
 
-            this.Conexao = conexao;
             this.DialogResult = DialogResult.OK;
         }
     }
