@@ -137,10 +137,21 @@ namespace GestorSvcDaemon.Tests
                 Assert.Contains("Serviço inicializado!", log);
                 Assert.Contains("Serviço parado!", log);
 
-                using (var cliente = new WebClient())
+                // O serviço informa 'em execução' ao fim do OnStart; a API termina de subir logo depois.
+                for (var tentativa = 1; ; tentativa++, Thread.Sleep(300))
                 {
-                    cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    Assert.Contains("accessToken", cliente.UploadString("http://127.0.0.1:4282/Token", "{\"Usuario\":\"joao\",\"Senha\":\"1234\"}"));
+                    try
+                    {
+                        using (var cliente = new WebClient())
+                        {
+                            cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
+                            Assert.Contains("accessToken", cliente.UploadString("http://127.0.0.1:4282/Token", "{\"Usuario\":\"joao\",\"Senha\":\"1234\"}"));
+                            break;
+                        }
+                    }
+                    catch (WebException) when (tentativa < 50)
+                    {
+                    }
                 }
             }
             finally
