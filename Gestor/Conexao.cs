@@ -115,8 +115,8 @@ namespace Gestor
 
                 foreach (var tipo in assembly.GetTypes().Where(t => t.GetCustomAttribute<TableAttribute>() != null))
                 {
-                    var tabela = tipo.GetCustomAttribute<TableAttribute>().Name;
-                    var colunas = Mapeamento.Colunas(tipo).Where(p => p.Name != "Id").ToList();
+                    var tabela = Mapeamento.Tabela(tipo);
+                    var colunas = Mapeamento.Colunas(tipo).Where(p => p.Name != nameof(Models.Core.ModeloBase.Id)).ToList();
 
                     var definicoes = new[] { "`id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY" }
                         .Concat(colunas.Select(p => $"`{Mapeamento.NomeColuna(p)}` {TipoColuna(p.PropertyType)}"));
