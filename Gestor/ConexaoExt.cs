@@ -49,10 +49,11 @@ namespace Gestor
         public static void Salvar<T>(this IDbConnection conn, T entidade, bool retornarId, IDbTransaction trans, bool registrarLog) where T : ModeloBase
         {
             var tabela = Mapeamento.Tabela(typeof(T));
-            var colunas = Mapeamento.Colunas(typeof(T)).Where(p => p.Name != nameof(ModeloBase.Id)).ToList();
+            var todas = Mapeamento.Colunas(typeof(T)).ToList();
+            var colunas = todas.Where(p => p.Name != nameof(ModeloBase.Id)).ToList();
 
             var parametros = new DynamicParameters();
-            foreach (var p in Mapeamento.Colunas(typeof(T)))
+            foreach (var p in todas)
             {
                 var valor = p.GetValue(entidade);
                 parametros.Add(p.Name, valor is Enum ? valor.ToString() : valor);
