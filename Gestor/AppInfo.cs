@@ -3,6 +3,7 @@ using Gestor.Controllers.Core;
 using Gestor.Models.Pessoas;
 using Gestor.Models.Sistema;
 using Serilog;
+using System.Threading;
 
 namespace Gestor
 {
@@ -23,7 +24,10 @@ namespace Gestor
 
         public static ILogger Log { get; set; }
         public static Empresa Empresa { get; set; }
-        public static Pessoa Usuario { get; set; }
+        // Um por fluxo: cada requisição da API define e limpa o seu, sem ver o de outra requisição.
+        private static readonly AsyncLocal<Pessoa> _usuario = new AsyncLocal<Pessoa>();
+
+        public static Pessoa Usuario { get => _usuario.Value; set => _usuario.Value = value; }
         public static Configuracao Configuracao { get; private set; } = new Configuracao();
 
         public static string VersaoApp => typeof(AppInfo).Assembly.GetName().Version.ToString(3);

@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Dapper;
 
 namespace Gestor
@@ -28,13 +29,18 @@ namespace Gestor
         public const string SENHA_DB = "Gestor#Svc2019";
         public const int PORTA_PADRAO = 3306;
 
-        private static IDbConnection _conexao;
+        private static readonly AsyncLocal<IDbConnection> _conexao = new AsyncLocal<IDbConnection>();
 
-        public static DadosConexao DadosConexao { get; private set; }
+        // O banco trocado com 'trocarCS' vale só para o fluxo que o trocou (cada job de backup o seu).
+        private static readonly AsyncLocal<DadosConexao> _dadosTrocados = new AsyncLocal<DadosConexao>();
+        private static DadosConexao _dadosConexao;
+
+        public static DadosConexao DadosConexao => _dadosTrocados.Value ?? _dadosConexao;
 
         /// <summary>
         /// Define os dados de conexão atuais. Com 'trocarCS' apenas o servidor e o banco de dados são
-        /// trocados, mantendo a porta atual. Com 'fazerLogon' a conexão é aberta para validar o acesso.
+        /// trocados, mantendo a porta atual, só para o fluxo atual. Com 'fazerLogon' a conexão é aberta
+        /// para validar o acesso.
         /// </summary>
         public static void Inicializar(DadosConexao dados, bool trocarCS = false, bool fazerLogon = false)
         {
@@ -52,7 +58,10 @@ namespace Gestor
             if (dados.Porta == 0)
                 dados.Porta = PORTA_PADRAO;
 
-            DadosConexao = dados;
+            if (trocarCS)
+                _dadosTrocados.Value = dados;
+            else
+                _dadosConexao = dados;
 
             if (fazerLogon)
             {
@@ -89,16 +98,16 @@ namespace Gestor
 
         /// <summary>
         /// Conexão entregue pela API para as chamadas do Gestor de uma requisição (null para usar
-        /// a string de conexão atual).
+        /// a string de conexão atual). Vale só para o fluxo que a definiu, o da requisição.
         /// </summary>
         public static void SetConexao(IDbConnection conexao)
         {
-            _conexao = conexao;
+            _conexao.Value = conexao;
         }
 
         public static IDbConnection GetConexao()
         {
-            return _conexao;
+            return _conexao.Value;
         }
 
         /// <summary>

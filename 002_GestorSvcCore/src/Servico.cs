@@ -167,7 +167,7 @@ namespace GestorSvcCore
         {
             var jobName = "agendamento-backup-job";
 
-            RecurringJob.AddOrUpdate<AgendamentoBackupJob>(jobName, x => x.Execute(), "* */3 * * *");
+            RecurringJob.AddOrUpdate<AgendamentoBackupJob>(jobName, x => x.Execute(), "0 */3 * * *");
 
             RecurringJob.Trigger("agendamento-backup-job");
         }

@@ -128,9 +128,14 @@ namespace GestorSvcCore.Tests
         [Fact]
         public void NovaComanda_EConfirmacao_GravamClienteEObservacao_EAComandaAparece()
         {
+            var faturada = Ok(_servico.Get("pedidos/NovaComanda"));
             var nova = Ok(_servico.Get("pedidos/NovaComanda"));
             var numero = (string)nova["numero"];
             Assert.Equal(((int)nova["id"]).ToString(), numero);
+
+            // Uma comanda faturada com o mesmo número não é a confirmada.
+            using (var conn = Ambiente.Conectar())
+                conn.Execute("UPDATE orcamento SET situacao = 'Faturado', numero_mesa = @numero WHERE id = @id", new { numero, id = (int)faturada["id"] });
 
             Ok(_servico.Post("pedidos/ConfirmarNovaComanda", new { Numero = numero, Cliente = "Maria", Observacao = "Varanda" }));
 
@@ -149,6 +154,7 @@ namespace GestorSvcCore.Tests
 
             var comanda = Ok(_servico.Post("pedidos/registrar", new { Items = itens, Pagamentos = new[] { new { TituloId = 1, ValorPago = 80.5 } } }));
             Assert.Equal(80.5m, (decimal)comanda["valorBruto"]);
+            Assert.Equal(((int)comanda["id"]).ToString(), (string)comanda["numeroMesa"]);
             Assert.Equal(2, Spool("Producao_2").Length + Spool("Producao_1").Count(v => v.Contains("Comanda " + (string)comanda["numeroMesa"])));
 
             using (var conn = Ambiente.Conectar())

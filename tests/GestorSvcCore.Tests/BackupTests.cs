@@ -44,12 +44,16 @@ namespace GestorSvcCore.Tests
         }
 
         [Fact]
-        public void Agendamento_CriaUmJobPorConfiguracao_ComACronDoDiaEHorario()
+        public void Agendamento_CriaUmJobPorConfiguracaoDeCadaBanco_ComACronDoDiaEHorario()
         {
             using (var conn = Ambiente.Conectar())
                 conn.Execute("DELETE FROM configuracao_backup");
             var servidor = Agendar("Servidor", "23:15", "1,3", _pasta);
             var online = Agendar("Online", "08:05", chave: "CHAVE");
+            // Uma filial com os mesmos agendamentos (os mesmos códigos) no seu banco.
+            using (var conn = Ambiente.Conectar(null))
+                conn.Execute("DROP DATABASE IF EXISTS gestor_filial; CREATE DATABASE gestor_filial; CREATE TABLE gestor_filial.configuracao_backup AS SELECT * FROM gestor.configuracao_backup;");
+            Servico.Conexoes.Add(new ConexaoDTO { Descricao = "FILIAL", NomeDB = "gestor_filial" });
             JobStorage.Current = new MySqlStorage(null);
 
             new AgendamentoBackupJob().Execute();
@@ -57,8 +61,11 @@ namespace GestorSvcCore.Tests
             using (var conn = JobStorage.Current.GetConnection())
             {
                 var jobs = conn.GetRecurringJobs().ToDictionary(j => j.Id, j => j.Cron);
-                Assert.Equal("15 23 * * 1,3", jobs["backup-servidor-job-" + servidor]);
-                Assert.Equal("05 08 * * 0-7", jobs["backup-online-job-" + online]);
+                foreach (var banco in new[] { "gestor", "gestor_filial" })
+                {
+                    Assert.Equal("15 23 * * 1,3", jobs[$"backup-servidor-job-{banco}-{servidor}"]);
+                    Assert.Equal("05 08 * * 0-7", jobs[$"backup-online-job-{banco}-{online}"]);
+                }
             }
 
             var log = Path.Combine(_pasta, "log.txt");
@@ -69,6 +76,9 @@ namespace GestorSvcCore.Tests
 
             ((IDisposable)Servico.Log).Dispose();
             Assert.Contains("Erro ao efetuar parse do horário CRON: 2315", File.ReadAllText(log));
+            // O horário inválido do primeiro banco não deixa a filial sem os seus backups.
+            using (var conn = JobStorage.Current.GetConnection())
+                Assert.Contains($"backup-online-job-gestor_filial-{online}", conn.GetRecurringJobs().Select(j => j.Id));
         }
 
         [Fact]
@@ -115,6 +125,7 @@ namespace GestorSvcCore.Tests
 
                 var recebido = Assert.Single(Directory.GetFiles(Path.Combine(_pasta, "CHAVE123")));
                 Assert.True(ZipFile.IsZipFile(recebido));
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(recebido))));
                 Assert.Equal(1, Backups(agendamento, "Online"));
             }
             finally

@@ -7,6 +7,7 @@ using GestorSvcCore.DTO.Geral;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace GestorSvcCore.Tests
@@ -52,6 +53,24 @@ namespace GestorSvcCore.Tests
 
             controller.Remover(conexao);
             Assert.Null(controller.Get<ConexaoDTO>("id = @Id", conexao));
+        }
+
+        [Fact]
+        public void ConexaoUsuarioEBancoDefinidosNumFluxo_NaoValemParaOutro()
+        {
+            Conexao.Inicializar(new DadosConexao { Servidor = "127.0.0.1", BancoDados = "gestor" });
+
+            using (var conn = Ambiente.Conectar())
+                Task.Run(() =>
+                {
+                    Conexao.SetConexao(conn);
+                    AppInfo.Usuario = new Gestor.Models.Pessoas.Pessoa();
+                    Conexao.Inicializar(new DadosConexao { BancoDados = "deskserver" }, trocarCS: true);
+                }).Wait();
+
+            Assert.Null(Conexao.GetConexao());
+            Assert.Null(AppInfo.Usuario);
+            Assert.Equal("gestor", Conexao.DadosConexao.BancoDados);
         }
 
         [Fact]

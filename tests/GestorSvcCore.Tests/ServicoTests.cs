@@ -26,6 +26,9 @@ namespace GestorSvcCore.Tests
 
             Assert.Contains("Serviço inicializado!", Ler(_servico.ArquivoLog));
             Assert.True(_servico.Get("swagger/index.html").IsSuccessStatusCode);
+
+            // O agendamento dos backups roda uma vez a cada três horas (no minuto 0).
+            Assert.Contains("0 */3 * * *", _servico.Get("hangfire/recurring").Content.ReadAsStringAsync().Result);
         }
 
         [Fact]

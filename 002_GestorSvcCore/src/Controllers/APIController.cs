@@ -32,8 +32,8 @@ namespace GestorSvcCore.Controllers
 
         internal void SetUsuarioGestor(IDbConnection conexao)
         {
-            // Sets the user in shared static state, so it applies to everything using AppInfo, not
-            // just this request.
+            // AppInfo keeps the user per thread, so it applies to the Gestor calls of this request
+            // only; the caller clears it when the request ends.
             AppInfo.Usuario = GetUsuario(conexao);
         }
     }

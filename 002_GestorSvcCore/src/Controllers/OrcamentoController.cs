@@ -82,10 +82,10 @@ namespace GestorSvcCore.Controllers
                 MySqlTransaction trans = conn.BeginTransaction();
                 try
                 {
-                    // The situacao column is not filtered, so a closed or invoiced tab with the
-                    // same number can also match. The number is not padded, which matches the way
-                    // Comanda rows are stored.
-                    var entidade = conn.Get<Gestor.Models.Venda.Orcamento>("tipo_pedido = 'Comanda' AND numero_mesa = @Numero", input);
+                    // Only an open tab matches, so a closed or invoiced tab with the same number
+                    // is left alone. The number is not padded, which matches the way Comanda rows
+                    // are stored.
+                    var entidade = conn.Get<Gestor.Models.Venda.Orcamento>("tipo_pedido = 'Comanda' AND numero_mesa = @Numero AND situacao = 'Aberto'", input);
                     if (entidade == null)
                     {
                         throw new Exception("Comanda (" + input.Numero + ") não encontrada!");
@@ -717,9 +717,9 @@ namespace GestorSvcCore.Controllers
                         entPedido.TipoPedido = Gestor.Enums.TipoPedidoOrcamentoEnum.Comanda;
                         entPedido.Situacao = Gestor.Enums.Situacao.SituacaoOrcamentoEnum.Aberto;
                         entPedido.VendedorId = vendedor.Id;
-                        // The tab number is a random value from 0 to 998 and is not checked
-                        // against other open tabs, so two tabs can get the same number.
-                        entPedido.NumeroMesa = new Random().Next(999).ToString();
+                        // The tab number is the generated Id, as in NovaComanda, so two tabs never
+                        // share it. It is set right after the header is saved below.
+                        entPedido.NumeroMesa = string.Empty;
                         if (input.Faturar)
                         {
                             entPedido.Situacao = Gestor.Enums.Situacao.SituacaoOrcamentoEnum.Faturado;
@@ -727,6 +727,8 @@ namespace GestorSvcCore.Controllers
 
                         // The header is saved first so that entPedido.Id exists before the
                         // payments and items refer to it.
+                        orcamentoController.Salvar(entPedido, trans, false);
+                        entPedido.NumeroMesa = entPedido.Id.ToString();
                         orcamentoController.Salvar(entPedido, trans, false);
 
                         Dictionary<int, Gestor.Models.Estoque.Produto> cacheProdutos = new Dictionary<int, Gestor.Models.Estoque.Produto>();
@@ -878,6 +880,7 @@ namespace GestorSvcCore.Controllers
                     finally
                     {
                         Gestor.Conexao.SetConexao(null);
+                        Gestor.AppInfo.Usuario = null;
                     }
                 }
             }

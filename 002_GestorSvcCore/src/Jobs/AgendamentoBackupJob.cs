@@ -64,44 +64,53 @@ namespace GestorSvcCore.Jobs
                 // Percorre cada conexão cadastrada
                 foreach (var dadosConexao in Servico.Conexoes)
                 {
-                    Conexao.Inicializar(new DadosConexao()
+                    // Um erro (horário inválido, banco inacessível) deixa sem agendamento só este
+                    // banco de dados; os seguintes são agendados.
+                    try
                     {
-                        Servidor = "127.0.0.1",
-                        BancoDados = dadosConexao.NomeDB
-                    }, true);
+                        Conexao.Inicializar(new DadosConexao()
+                        {
+                            Servidor = "127.0.0.1",
+                            BancoDados = dadosConexao.NomeDB
+                        }, true);
 
-                    // Busca os agendamentos de backup do banco de dados
-                    var controller = new CRUDController();
-                    var agendamentos = controller.GetAll<ConfiguracaoBackup>().ToList();
+                        // Busca os agendamentos de backup do banco de dados
+                        var controller = new CRUDController();
+                        var agendamentos = controller.GetAll<ConfiguracaoBackup>().ToList();
 
-                    if (agendamentos.Count == 0)
-                    {
-                        Servico.Log.Information($"Nenhum agendamento de backup para o banco de dados {dadosConexao.NomeDB}.");
-                        continue;
+                        if (agendamentos.Count == 0)
+                        {
+                            Servico.Log.Information($"Nenhum agendamento de backup para o banco de dados {dadosConexao.NomeDB}.");
+                            continue;
+                        }
+
+                        foreach (var agendamento in agendamentos.Where(x => x.Destino == DestinoBackupEnum.Servidor))
+                        {
+                            var jobName = $"backup-servidor-job-{dadosConexao.NomeDB}-{agendamento.Id}";
+
+                            RecurringJob.AddOrUpdate<BackupServidorJob>(jobName, x => x.Execute(dadosConexao.NomeDB, agendamento.Id, agendamento.Caminho), GetExpressaoCRON(agendamento.DiaSemana, agendamento.Horario), TimeZoneInfo.Local, "default");
+
+                            Servico.Log.Information($"Backup no servidor (Cód.: {agendamento.Id}) para o banco de dados {dadosConexao.NomeDB})");
+                        }
+
+                        foreach (var agendamento in agendamentos.Where(x => x.Destino == DestinoBackupEnum.Online))
+                        {
+                            var jobName = $"backup-online-job-{dadosConexao.NomeDB}-{agendamento.Id}";
+
+                            RecurringJob.AddOrUpdate<BackupOnlineJob>(jobName, x => x.Execute(dadosConexao.NomeDB, agendamento.Id, agendamento.ChaveAcesso), GetExpressaoCRON(agendamento.DiaSemana, agendamento.Horario), TimeZoneInfo.Local, "default");
+
+                            Servico.Log.Information($"Backup no servidor (Cód.: {agendamento.Id}) para o banco de dados {dadosConexao.NomeDB})");
+                        }
                     }
-
-                    foreach (var agendamento in agendamentos.Where(x => x.Destino == DestinoBackupEnum.Servidor))
+                    catch (Exception ex)
                     {
-                        var jobName = $"backup-servidor-job-{agendamento.Id}";
-
-                        RecurringJob.AddOrUpdate<BackupServidorJob>(jobName, x => x.Execute(dadosConexao.NomeDB, agendamento.Id, agendamento.Caminho), GetExpressaoCRON(agendamento.DiaSemana, agendamento.Horario), TimeZoneInfo.Local, "default");
-
-                        Servico.Log.Information($"Backup no servidor (Cód.: {agendamento.Id}) para o banco de dados {dadosConexao.NomeDB})");
-                    }
-
-                    foreach (var agendamento in agendamentos.Where(x => x.Destino == DestinoBackupEnum.Online))
-                    {
-                        var jobName = $"backup-online-job-{agendamento.Id}";
-
-                        RecurringJob.AddOrUpdate<BackupOnlineJob>(jobName, x => x.Execute(dadosConexao.NomeDB, agendamento.Id, agendamento.ChaveAcesso), GetExpressaoCRON(agendamento.DiaSemana, agendamento.Horario), TimeZoneInfo.Local, "default");
-
-                        Servico.Log.Information($"Backup no servidor (Cód.: {agendamento.Id}) para o banco de dados {dadosConexao.NomeDB})");
+                        Servico.Log.Error($"Erro ao agendar os backups do banco de dados {dadosConexao.NomeDB}: {ex.Message}");
                     }
                 }
             }
             catch (Exception ex)
             {
-                Servico.Log.Information(ex.Message);
+                Servico.Log.Error(ex.Message);
             }
         }
     }

@@ -42,8 +42,8 @@ namespace GestorSvcCore.Jobs
 
             Log.Information("Iniciando backup (online) da base de dados " + nomeDB);
             
-            // Both temp files are created empty up front; the zip one is not deleted here, so it
-            // stays in the temp folder after the upload.
+            // Both temp files are created empty up front; the dump is deleted once zipped (or on a
+            // failure), the zip when its stream is closed after the upload.
             string backupSqlPath = Path.GetTempFileName();
             string backupZipPath = Path.GetTempFileName();
 
@@ -53,15 +53,20 @@ namespace GestorSvcCore.Jobs
             {
                 cmd.Connection = conexao;
                 conexao.Open();
-                bk.ExportToFile(backupSqlPath);
+                try
+                {
+                    bk.ExportToFile(backupSqlPath);
 
-                // The dump is only removed after compression, so the zip is built from the
-                // complete export.
-                Util.ComprimirArquivo(backupSqlPath, backupZipPath, "Backup.sql", "<BACKUP_ZIP_PASSWORD>");
+                    // The dump is only removed after compression, so the zip is built from the
+                    // complete export.
+                    Util.ComprimirArquivo(backupSqlPath, backupZipPath, "Backup.sql", "<BACKUP_ZIP_PASSWORD>");
+                }
+                finally
+                {
+                    File.Delete(backupSqlPath);
+                }
 
-                File.Delete(backupSqlPath);
-
-                using (var fStream = new FileStream(backupZipPath, FileMode.Open))
+                using (var fStream = new FileStream(backupZipPath, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose))
                 using (var mStream = new MemoryStream())
                 {
                     // The whole zip is read into memory before upload, so memory use grows with

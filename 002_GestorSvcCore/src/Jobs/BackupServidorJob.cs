@@ -61,12 +61,17 @@ namespace GestorSvcCore.Jobs
 
                 var backupCompletoPath = Path.Combine(diretorio, nomeArquivo) + ".zip";
 
-                bk.ExportToFile(backupSqlPath);
+                try
+                {
+                    bk.ExportToFile(backupSqlPath);
 
-                Util.ComprimirArquivo(backupSqlPath, backupCompletoPath, "Backup.sql", "<BACKUP_ZIP_PASSWORD>");
-
-                // The plain dump is removed once zipped; only the zip stays in the folder.
-                File.Delete(backupSqlPath);
+                    Util.ComprimirArquivo(backupSqlPath, backupCompletoPath, "Backup.sql", "<BACKUP_ZIP_PASSWORD>");
+                }
+                finally
+                {
+                    // The plain dump is removed once zipped (or on a failure); only the zip stays in the folder.
+                    File.Delete(backupSqlPath);
+                }
 
                 var backupControl = new Backup()
                 {
