@@ -35,7 +35,7 @@ namespace GestorSvcDaemon
 
         private ServiceControllerStatus GetStatusServico()
         {
-            var sc = new ServiceController(NOME_PROCESSO);
+            using var sc = new ServiceController(NOME_PROCESSO);
             return sc.Status;
         }
 
@@ -50,8 +50,8 @@ namespace GestorSvcDaemon
                 return;
             }
 
-            // Pending states such as StartPending or StopPending match no case. The label and
-            // button keep their previous text, while _status still holds the new value.
+            // Pending states such as StartPending or StopPending fall to the default case; the
+            // button then only refreshes the status.
             switch (status.Value)
             {
                 case ServiceControllerStatus.Stopped:
@@ -65,6 +65,10 @@ namespace GestorSvcDaemon
                 case ServiceControllerStatus.Paused:
                     this.lblSituacao.Text = "O serviço está pausado";
                     this.btnAcao.Text = "Iniciar serviço";
+                    break;
+                default:
+                    this.lblSituacao.Text = "O serviço está mudando de situação, aguarde";
+                    this.btnAcao.Text = "Atualizar situação";
                     break;
             }
         }
@@ -170,12 +174,12 @@ namespace GestorSvcDaemon
         {
             try
             {
-                Process proc = new Process();
+                using Process proc = new Process();
                 proc.StartInfo = new ProcessStartInfo
                 {
                     WindowStyle = ProcessWindowStyle.Hidden,
                     FileName = "sc.exe",
-                    Arguments = $"create {NOME_PROCESSO} binPath= \"{PATH_PROCESSO}\" DisplayName= \"Gestor - serviço em segundo plano\" start= delayed-auto"
+                    Arguments = $"create {NOME_PROCESSO} binPath= \"\\\"{PATH_PROCESSO}\\\"\" DisplayName= \"Gestor - serviço em segundo plano\" start= delayed-auto"
                 };
                 proc.Start();
                 proc.WaitForExit();
@@ -208,9 +212,17 @@ namespace GestorSvcDaemon
                 // it at launch to find the framework and the extra DLL folders.
                 this.VerificarRuntimeConfig();
 
-                var serv = new ServiceController(NOME_PROCESSO);
+                using var serv = new ServiceController(NOME_PROCESSO);
                 serv.Start();
-                serv.WaitForStatus(ServiceControllerStatus.Running);
+                try
+                {
+                    // Como o SCM, espera até 30 segundos; um serviço que para logo ao iniciar nunca
+                    // chega a 'Running' e cai na verificação abaixo.
+                    serv.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                }
+                catch (System.ServiceProcess.TimeoutException)
+                {
+                }
                 if (serv.Status == ServiceControllerStatus.Stopped)
                 {
                     throw new Exception("O serviço foi encerrado de forma inesperada.");
@@ -227,7 +239,7 @@ namespace GestorSvcDaemon
         {
             try
             {
-                var sc = new ServiceController(NOME_PROCESSO);
+                using var sc = new ServiceController(NOME_PROCESSO);
                 sc.Stop();
                 sc.WaitForStatus(ServiceControllerStatus.Stopped);
             }
@@ -272,8 +284,8 @@ namespace GestorSvcDaemon
                 frameworkAspNet.name = "Microsoft.AspNetCore.App";
                 frameworkAspNet.version = "5.0.2";
 
-                json.includedFrameworks = new JArray(frameworkCore, frameworkDesktop, frameworkAspNet);
-                json.tfm = "net5.0";
+                json.runtimeOptions.includedFrameworks = new JArray(frameworkCore, frameworkDesktop, frameworkAspNet);
+                json.runtimeOptions.tfm = "net5.0";
 
                 var conteudoJson = (string)JsonConvert.SerializeObject(json);
                 File.WriteAllText(pathRuntime, conteudoJson);
@@ -303,7 +315,7 @@ namespace GestorSvcDaemon
                     }
                     else
                     {
-                        XtraMessageBox.Show($"Situação do serviço desconhecida: {this._status.Value}");
+                        XtraMessageBox.Show($"O serviço está mudando de situação ({this._status.Value}), a situação será atualizada.");
                     }
                     // The returned delegate is the refresh to run after the background work. The
                     // catch branch returns null, so on an error nothing is refreshed.

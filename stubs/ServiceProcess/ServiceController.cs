@@ -1,6 +1,7 @@
 // STAND-IN: gerenciador de serviços do Windows (não existe aqui; o ServiceController do Mono lança
 // NotImplementedException). O registro de cada serviço fica em GESTOR_SCM_DIR (ou <temp>/gestor-scm):
 // '<nome>.binpath' (gravado pelo stubs/sc/sc.exe), '<nome>.pid' e '<nome>.status' (gravado pelo ServiceBase).
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -18,7 +19,17 @@ namespace System.ServiceProcess
         Paused = 7
     }
 
-    public class ServiceController
+    /// <summary>
+    /// Lançada por WaitForStatus quando o prazo termina antes da situação esperada.
+    /// </summary>
+    public class TimeoutException : SystemException
+    {
+        public TimeoutException(string mensagem) : base(mensagem)
+        {
+        }
+    }
+
+    public class ServiceController : Component
     {
         public const string VARIAVEL_STATUS = "GESTOR_SCM_STATUS";
 
@@ -41,7 +52,8 @@ namespace System.ServiceProcess
                 if (!File.Exists(Arquivo(".binpath")))
                     throw new InvalidOperationException($"O serviço '{_nome}' não está instalado.");
 
-                return File.ReadAllText(Arquivo(".binpath")).Trim();
+                // Como o SCM, o caminho entre aspas vale sem elas.
+                return File.ReadAllText(Arquivo(".binpath")).Trim().Trim('"');
             }
         }
 
@@ -100,13 +112,25 @@ namespace System.ServiceProcess
         }
 
         /// <summary>
-        /// Aguarda a situação informada; aguardando 'Running', retorna também se o serviço parar.
+        /// Aguarda a situação informada, sem prazo.
         /// </summary>
         public void WaitForStatus(ServiceControllerStatus situacao)
         {
-            ServiceControllerStatus atual;
-            while ((atual = Status) != situacao && !(situacao == ServiceControllerStatus.Running && atual == ServiceControllerStatus.Stopped))
+            WaitForStatus(situacao, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>
+        /// Aguarda a situação informada; terminado o prazo, lança TimeoutException.
+        /// </summary>
+        public void WaitForStatus(ServiceControllerStatus situacao, TimeSpan prazo)
+        {
+            var relogio = Stopwatch.StartNew();
+            while (Status != situacao)
+            {
+                if (prazo != Timeout.InfiniteTimeSpan && relogio.Elapsed > prazo)
+                    throw new TimeoutException($"O serviço '{_nome}' não chegou à situação '{situacao}' no prazo.");
                 Thread.Sleep(200);
+            }
         }
     }
 }

@@ -132,6 +132,8 @@ namespace GestorSvcDaemon.Tests
                 var saida = Executar("Servico", scm);
                 Assert.Equal(new[] { "não está instalado", "está em execução", "está parado", "está em execução" },
                     saida.Split('\n').Where(l => l.StartsWith("SITUACAO: O serviço ")).Select(l => l.Substring(20)));
+                // O caminho do serviço é registrado entre aspas (a pasta pode ter espaços).
+                Assert.Equal($"\"{Path.Combine(Pasta, "GestorSvcCore.exe")}\"", File.ReadAllText(Path.Combine(scm, "GestorSvcCore.binpath")));
 
                 var log = File.ReadAllText(Path.Combine(Pasta, "Log", DateTime.Today.ToString("dd-MM-yyyy") + ".txt"));
                 Assert.Contains("Serviço inicializado!", log);
@@ -159,6 +161,18 @@ namespace GestorSvcDaemon.Tests
                 if (File.Exists(Path.Combine(scm, "GestorSvcCore.pid")))
                     Process.Start("kill", "-TERM " + File.ReadAllText(Path.Combine(scm, "GestorSvcCore.pid"))).WaitForExit();
             }
+        }
+
+        [Fact]
+        public void BotaoDoServico_ServicoQueParaAoIniciar_AvisaSemTravar()
+        {
+            PrepararDeskserver();
+            // Sem a API habilitada o serviço termina logo ao iniciar.
+            File.WriteAllText(AppSettings, "{\"HabilitarAPI\":false}");
+
+            var saida = Executar("ServicoEncerrado", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+
+            Assert.Contains("MENSAGEM: Erro ao iniciar serviço.\nMensagem:\nO serviço foi encerrado de forma inesperada.\nSITUACAO: O serviço está parado", saida);
         }
     }
 }

@@ -150,5 +150,17 @@ namespace GestorSvcDaemon.Tests
 
             Fechar(principal);
         }
+
+        public static void ServicoEncerrado()
+        {
+            var principal = Principal();
+
+            Situacao(principal, "O serviço não está instalado");
+            Robo.Clicar(principal, "Instalar serviço");
+            Robo.Responder("OK");
+            Situacao(principal, "O serviço está parado");
+
+            Fechar(principal);
+        }
     }
 }
