@@ -32,8 +32,8 @@ namespace GestorSvcCore.Controllers
 
         internal void SetUsuarioGestor(IDbConnection conexao)
         {
-            // AppInfo keeps the user per thread, so it applies to the Gestor calls of this request
-            // only; the caller clears it when the request ends.
+            // AppInfo keeps the user per request flow, so it applies to the Gestor calls of this
+            // request only; the caller clears it when the request ends.
             AppInfo.Usuario = GetUsuario(conexao);
         }
     }
