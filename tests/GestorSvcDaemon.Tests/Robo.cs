@@ -40,7 +40,8 @@ namespace GestorSvcDaemon.Tests
 
         public static T Esperar<T>() where T : Form => (T)Esperar(f => f is T);
 
-        public static T Controle<T>(Form janela, string nome) where T : Control => (T)janela.Controls.Find(nome, true).Single();
+        public static T Controle<T>(Form janela, string nome) where T : Control =>
+            (T)janela.Invoke(new Func<Control>(() => janela.Controls.Find(nome, true).Single()));
 
         public static void NaInterface(Form janela, Action acao) => janela.Invoke(acao);
 
