@@ -22,7 +22,7 @@ namespace GestorSvcDaemon
             this.colDescricao = new DevExpress.XtraGrid.Columns.GridColumn();
             this.colBanco = new DevExpress.XtraGrid.Columns.GridColumn();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.simpleButton1 = new DevExpress.XtraEditors.SimpleButton();
+            this.btnRemoverConexao = new DevExpress.XtraEditors.SimpleButton();
             this.btnAdicionarConexao = new DevExpress.XtraEditors.SimpleButton();
             this.groupControl1 = new DevExpress.XtraEditors.GroupControl();
             this.separatorControl1 = new DevExpress.XtraEditors.SeparatorControl();
@@ -109,7 +109,7 @@ namespace GestorSvcDaemon
             // 
             // panel1
             // 
-            this.panel1.Controls.Add(this.simpleButton1);
+            this.panel1.Controls.Add(this.btnRemoverConexao);
             this.panel1.Controls.Add(this.btnAdicionarConexao);
             this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.panel1.Location = new System.Drawing.Point(2, 154);
@@ -117,16 +117,16 @@ namespace GestorSvcDaemon
             this.panel1.Size = new System.Drawing.Size(705, 33);
             this.panel1.TabIndex = 0;
             // 
-            // simpleButton1
+            // btnRemoverConexao
             // 
-            this.simpleButton1.ImageOptions.SvgImage = global::GestorSvcDaemon.Properties.Resources.actions_removecircled;
-            this.simpleButton1.ImageOptions.SvgImageSize = new System.Drawing.Size(20, 20);
-            this.simpleButton1.Location = new System.Drawing.Point(134, 5);
-            this.simpleButton1.Name = "simpleButton1";
-            this.simpleButton1.Size = new System.Drawing.Size(124, 23);
-            this.simpleButton1.TabIndex = 1;
-            this.simpleButton1.Text = "Remover conexão";
-            this.simpleButton1.Click += new System.EventHandler(this.simpleButton1_Click);
+            this.btnRemoverConexao.ImageOptions.SvgImage = global::GestorSvcDaemon.Properties.Resources.actions_removecircled;
+            this.btnRemoverConexao.ImageOptions.SvgImageSize = new System.Drawing.Size(20, 20);
+            this.btnRemoverConexao.Location = new System.Drawing.Point(134, 5);
+            this.btnRemoverConexao.Name = "btnRemoverConexao";
+            this.btnRemoverConexao.Size = new System.Drawing.Size(124, 23);
+            this.btnRemoverConexao.TabIndex = 1;
+            this.btnRemoverConexao.Text = "Remover conexão";
+            this.btnRemoverConexao.Click += new System.EventHandler(this.btnRemoverConexao_Click);
             // 
             // btnAdicionarConexao
             // 
@@ -236,7 +236,7 @@ namespace GestorSvcDaemon
         private DevExpress.XtraEditors.GroupControl gcConexoes;
         private System.Windows.Forms.Panel panel1;
         private DevExpress.XtraEditors.SimpleButton btnAdicionarConexao;
-        private DevExpress.XtraEditors.SimpleButton simpleButton1;
+        private DevExpress.XtraEditors.SimpleButton btnRemoverConexao;
         private DevExpress.XtraGrid.GridControl gridConexao;
         private DevExpress.XtraGrid.Views.Grid.GridView gvConexao;
         private DevExpress.XtraGrid.Columns.GridColumn colDescricao;

@@ -165,7 +165,7 @@ namespace GestorSvcDaemon
             }
         }
 
-        private void simpleButton1_Click(object sender, EventArgs e)
+        private void btnRemoverConexao_Click(object sender, EventArgs e)
         {
             this.RemoverSelecionado();
         }
@@ -374,7 +374,7 @@ namespace GestorSvcDaemon
                     }
                 }
 
-                var conteudoJson = (string)JsonConvert.SerializeObject(settings);
+                var conteudoJson = JsonConvert.SerializeObject(settings);
                 File.WriteAllText(APIConfigPath, conteudoJson);
 
                 return () => XtraMessageBox.Show($"Dados atualizados com sucesso, será necessário reiniciar o serviço para aplicar as novas configurações.", "Gestor",
