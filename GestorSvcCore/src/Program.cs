@@ -19,18 +19,17 @@ namespace GestorSvcCore
             // O DotNetZip da pasta pode ser a cópia .NET Framework (do daemon), que usa a codificação IBM437
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
-            var dllDirectory = string.Empty;
-            dllDirectory = System.Windows.Forms.Application.StartupPath;
+            var dllDirectory = System.Windows.Forms.Application.StartupPath;
 
-            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler((sender, c) =>
+            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler((sender, e) =>
             {
-                if (c.Name.ToLower().Contains("system.io"))
+                if (e.Name.ToLower().Contains("system.io"))
                     return null;
 
                 if (Servico.Log != null)
-                    Servico.Log.Information("Procurando DLL: " + c.Name);
+                    Servico.Log.Information("Procurando DLL: " + e.Name);
 
-                var fileName = c.Name.Split(',')[0];
+                var fileName = e.Name.Split(',')[0];
                 var fileWithExt = fileName?.Trim() + ".dll";
 
                 var pathKeys = Gestor.Consts.GetPathDllCore();

@@ -169,7 +169,7 @@ namespace GestorSvcCore
 
             RecurringJob.AddOrUpdate<AgendamentoBackupJob>(jobName, x => x.Execute(), "0 */3 * * *");
 
-            RecurringJob.Trigger("agendamento-backup-job");
+            RecurringJob.Trigger(jobName);
         }
         private string GetURL()
         {

@@ -44,8 +44,7 @@ namespace GestorSvcCore.Controllers
 
                 // The connection is closed when the using block ends, but the sequence Dapper
                 // returns has already been read into memory, so it is still usable after that.
-                IEnumerable<OrcamentoDto> list = conn.Query<OrcamentoDto>(sql);
-                return list;
+                return conn.Query<OrcamentoDto>(sql);
             }
         }
 
@@ -64,8 +63,7 @@ namespace GestorSvcCore.Controllers
                                 WHERE orc.tipo_pedido IN('Comanda')
                                 AND orc.situacao = 'Aberto'";
 
-                IEnumerable<OrcamentoDto> list = conn.Query<OrcamentoDto>(sql);
-                return list;
+                return conn.Query<OrcamentoDto>(sql);
             }
         }
 

@@ -36,7 +36,7 @@ namespace GestorSvcCore.Controllers
                 // gets a 401.
                 if (_usuarioService.ValidarLogin(request.Usuario, request.Senha) == null)
                 {
-                    return StatusCode(401, new ErrorDto<string>("Usuário e/ou senha inválidos."));
+                    return StatusCode(StatusCodes.Status401Unauthorized, new ErrorDto<string>("Usuário e/ou senha inválidos."));
                 }
                 else
                 {

@@ -29,16 +29,16 @@ namespace GestorSvcCore.Jobs
             else
                 diasSemana = diaSemana.Replace(" ", "");
 
-            var h = horario.Split(':');
+            var partesHorario = horario.Split(':');
 
-            if (h.Length <= 1)
+            if (partesHorario.Length <= 1)
                 throw new Exception("Erro ao efetuar parse do horário CRON: " + horario);
 
-            var hora = h[0];
+            var hora = partesHorario[0];
 
-            var minuto = h[1];
+            var minuto = partesHorario[1];
 
-            return $"{minuto} {hora}" + $" * * {diasSemana}";
+            return $"{minuto} {hora} * * {diasSemana}";
         }
 
         public void Execute()

@@ -29,11 +29,11 @@ namespace GestorSvcCore.Jobs
         {
             Conexao.Inicializar(new DadosConexao { Servidor = "localhost", BancoDados = nomeDB }, trocarCS: true);
 
-            var _gestorController = new CRUDController();
+            var gestorController = new CRUDController();
 
             // Checks by schedule id and today's date; a retry on the same day after a successful
             // save does nothing.
-            var jaBackupHoje = _gestorController.ExisteRegistros<Backup>("agendamento_id = @agendamentoId AND data_backup = @dataAtual", new { agendamentoId, dataAtual = DateTime.Today }, "id");
+            var jaBackupHoje = gestorController.ExisteRegistros<Backup>("agendamento_id = @agendamentoId AND data_backup = @dataAtual", new { agendamentoId, dataAtual = DateTime.Today }, "id");
             if (jaBackupHoje)
             {
                 Log.Information("Agendamento já executado na data atual, o serviço será concluido.");
@@ -106,7 +106,7 @@ namespace GestorSvcCore.Jobs
                     Usuario = "GESTORSVC"
                 };
 
-                _gestorController.Salvar(backupControl);
+                gestorController.Salvar(backupControl);
 
                 Log.Information("Backup do banco " + nomeDB + " efetuado com sucesso.");
             }

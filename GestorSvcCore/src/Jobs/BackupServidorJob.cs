@@ -22,10 +22,10 @@ namespace GestorSvcCore.Jobs
         {
             Conexao.Inicializar(new DadosConexao { Servidor = "127.0.0.1", BancoDados = nomeDB }, trocarCS: true);
 
-            var _gestorController = new CRUDController();
+            var gestorController = new CRUDController();
 
             // Same once-per-day guard as the online job, keyed by schedule id and today's date.
-            var jaBackupHoje = _gestorController.ExisteRegistros<Backup>("agendamento_id = @agendamentoId AND data_backup = @dataAtual", new { agendamentoId, dataAtual = DateTime.Today }, "id");
+            var jaBackupHoje = gestorController.ExisteRegistros<Backup>("agendamento_id = @agendamentoId AND data_backup = @dataAtual", new { agendamentoId, dataAtual = DateTime.Today }, "id");
             if (jaBackupHoje)
             {
                 Log.Information("Agendamento já executado na data atual, o serviço será concluido.");
@@ -83,7 +83,7 @@ namespace GestorSvcCore.Jobs
                     Usuario = "GESTORSVC"
                 };
 
-                _gestorController.Salvar(backupControl);
+                gestorController.Salvar(backupControl);
 
                 Log.Information("Backup do banco " + nomeDB + " efetuado com sucesso.");
             }

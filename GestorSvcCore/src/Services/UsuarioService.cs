@@ -21,7 +21,7 @@ namespace GestorSvcCore.Services
         {
             using (var conn = _configuration.GetConnection())
             {
-                var sql = $@"SELECT id, usuario, senha_venda FROM pessoa
+                var sql = @"SELECT id, usuario, senha_venda FROM pessoa
                                WHERE usuario = @usuario AND senha_venda = @senha";
 
                 return conn.Query<Pessoa>(sql, new { usuario, senha = CryptoExt.Encrypt(senha) }).FirstOrDefault();
